@@ -1,0 +1,17 @@
+/// <summary>
+/// Candy machine product, sharing that building with Chocolate below.
+/// </summary>
+public class CaramelApple : BarnProduct, Producable
+{
+
+    public CaramelApple()
+    {
+    }
+
+    public override System.Type GetProductOrigin()
+    {
+        return typeof(CandyMachine);
+    }
+
+
+}

@@ -1,0 +1,16 @@
+/// <summary>
+/// Cake oven product, sharing that building with ChocolateCake below.
+/// </summary>
+public class CheeseCake : BarnProduct, Producable
+{
+
+    public CheeseCake()
+    {
+    }
+
+    public override System.Type GetProductOrigin()
+    {
+        return typeof(CakeOven);
+    }
+
+}
