@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class Building : MonoBehaviour
+{
+    public int currentLevel = 1;
+}

@@ -1,0 +1,4 @@
+public interface Food
+{
+    bool IsDrink();
+}

@@ -1,0 +1,53 @@
+public class GameEvent {
+
+	public enum Type {
+		PARAMS_UPDATED,
+		INCOMPATIBLE_VERSION_ERROR,
+		FARM_LEVEL,
+		FARM_RENAMED,
+		REPAIR_BUILDING,
+		BUILDING_CONSTRUCTION_STARTED,
+		BUILDING_LEVEL_UP,
+		PET_CHOSEN,
+		PET_PLAY,
+		PET_SELECTION_RUSHED,
+		IAP_PURCHASED,
+		LAND_EXPANDED,
+		TREASURE_CHEST_SPAWNED,
+		TRAIN_CARGO_COMPLETED,
+		TRACTOR_ORDER_STARTED,
+		TRACTOR_ORDER_COMPLETED,
+		TRUCK_ORDER_COMPLETED,
+		QUEST_FINISHED,
+		POO_COLLECTED,
+		PERSONAL_GOAL_REACHED,
+		OBSTACLE_REMOVED,
+		LOVE_COLLECTED,
+		LOVE_COMPLETED,
+		WEARABLE_PUT_ON,
+		PRODUCT_COLLECTED,
+		COLLECTIBLE_ITEM_UNLOCKED,
+		SPIN_FORTUNE_WHEEL,
+		WATCH_MOVIE,
+		AD_WATCHED,
+		MEDAL_GIVEN,
+		PLAYER_LIKE_CLAIMED,
+		ACHIEVEMENT_REWARDED
+	}
+
+	public readonly Type type;
+	private object _obj;
+
+	public GameEvent(Type type, object obj) {
+		this.type = type;
+		_obj = obj;
+	}
+
+	public object GetObject() {
+		return _obj;
+	}
+
+	public T GetObject<T>() {
+		return _obj is T ? (T) _obj : default(T);
+	}
+}

@@ -1,0 +1,4 @@
+public interface Producable
+{
+    System.Type GetProductOrigin();
+}
