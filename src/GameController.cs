@@ -3,11 +3,38 @@ using UnityEngine;
 /// <summary>
 /// The game's start: creates the game's parts, holds the statics the scripts read, and sets them going.
 /// </summary>
-public class GameController : MonoBehaviour {
+public class GameController : MonoBehaviour, BackendObserver {
+
+	private const int VERSION_NUMBER = 1;
 
 	public static ProductBank productBank;
+	public static Params parameters;
+	public static bool initialized;
+
+	public static int GetVersionNumber() {
+		return VERSION_NUMBER;
+	}
 
 	private void Awake() {
+		initialized = false;
 		productBank = new ProductBank();
+		gameObject.AddComponent<Backend>();
+		gameObject.AddComponent<BackendManager>().AddObserver(this);
+		parameters = gameObject.AddComponent<Params>();
+	}
+
+	private void Start() {
+		parameters.FetchRemoteParams(OnParamsReady);
+	}
+
+	private void OnParamsReady() {
+		initialized = true;
+	}
+
+	public void OnBackendAvailable() {
+	}
+
+	public void OnBackendUnreachable() {
+		parameters.OnBackendUnreachable();
 	}
 }

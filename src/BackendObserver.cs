@@ -1,0 +1,5 @@
+public interface BackendObserver
+{
+	void OnBackendAvailable();
+	void OnBackendUnreachable();
+}
