@@ -10,6 +10,8 @@ public class GameController : MonoBehaviour, BackendObserver {
 	public static ProductBank productBank;
 	public static Params parameters;
 	public static bool initialized;
+	public static TimeSync unbiasedTime;
+	public static int hoursFromLastPlay;
 
 	public static int GetVersionNumber() {
 		return VERSION_NUMBER;
@@ -21,10 +23,26 @@ public class GameController : MonoBehaviour, BackendObserver {
 		gameObject.AddComponent<Backend>();
 		gameObject.AddComponent<BackendManager>().AddObserver(this);
 		parameters = gameObject.AddComponent<Params>();
+		unbiasedTime = gameObject.AddComponent<TimeSync>();
+		hoursFromLastPlay = 0;
+		if (GameSerializer.HasLocalSaveData()) {
+			GameSerializer.Load();
+		}
 	}
 
 	private void Start() {
 		parameters.FetchRemoteParams(OnParamsReady);
+		StartCoroutine(unbiasedTime.SyncWithNetwork());
+	}
+
+	private void OnApplicationPause(bool pause) {
+		if (pause) {
+			GameSerializer.Save();
+		}
+	}
+
+	private void OnApplicationQuit() {
+		GameSerializer.Save();
 	}
 
 	private void OnParamsReady() {

@@ -1,10 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using UnityEngine;
 
 public static class Utils
 {
+	public static readonly DateTime EPOCH = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+
 	/// <summary>
 	/// Converts a parsed JSON value (long, double, string, bool) to T, e.g. long to int.
 	/// </summary>
@@ -22,5 +25,67 @@ public static class Utils
 		string path = Application.persistentDataPath;
 		Directory.CreateDirectory(path);
 		return path;
+	}
+
+	/// <summary>
+	/// Seconds as hours, minutes and seconds, e.g. 3723 gives "1:02:03" and -3723 "-1:02:03".
+	/// </summary>
+	public static string FormatTime(long seconds)
+	{
+		TimeSpan span = TimeSpan.FromSeconds(Math.Abs(seconds));
+		return string.Format("{0}{1}:{2:00}:{3:00}", seconds < 0 ? "-" : "", (long) span.TotalHours, span.Minutes, span.Seconds);
+	}
+
+	public static string GetLocalized(string key)
+	{
+		return SmartLocalization.LanguageManager.Instance.GetTextValue(key) ?? key;
+	}
+
+	/// <summary>
+	/// Keeps the first item of each group of items that the comparer counts as the same.
+	/// </summary>
+	public static IEnumerable<T> Distinct<T>(this IEnumerable<T> items, Func<T, T, bool> comparer)
+	{
+		List<T> kept = new List<T>();
+		foreach (T item in items)
+		{
+			if (!kept.Exists(k => comparer(k, item)))
+			{
+				kept.Add(item);
+			}
+		}
+		return kept;
+	}
+
+	/// <summary>
+	/// The item with the largest key; the first of them on a tie.
+	/// </summary>
+	public static T MaxT<T>(this IEnumerable<T> items, Func<T, int> key)
+	{
+		T best = default(T);
+		int bestKey = int.MinValue;
+		foreach (T item in items)
+		{
+			int itemKey = key(item);
+			if (itemKey > bestKey)
+			{
+				best = item;
+				bestKey = itemKey;
+			}
+		}
+		return best;
+	}
+
+	/// <summary>
+	/// Milliseconds since EPOCH.
+	/// </summary>
+	public static long ToUnixTimestamp(this DateTime time)
+	{
+		return (long) (time.ToUniversalTime() - EPOCH).TotalMilliseconds;
+	}
+
+	public static bool IsEmpty(string text)
+	{
+		return string.IsNullOrEmpty(text);
 	}
 }

@@ -38,10 +38,23 @@ public class Backend : MonoBehaviour
 		callback(file == null ? "0" : new DateTimeOffset(File.GetLastWriteTimeUtc(file)).ToUnixTimeSeconds().ToString());
 	}
 
+	/// <summary>The server's clock: this machine's UTC time in ms since 1970.</summary>
+	public BackendRequest GetCurrentTime(Action<long> callback)
+	{
+		if (reachable) callback(DateTimeOffset.UtcNow.ToUnixTimeMilliseconds());
+		return new BackendRequest();
+	}
+
 	public void GetGameParameters(Action<string> callback)
 	{
 		if (!reachable) return;
 		string file = paramsFile;
 		callback(file == null ? null : File.ReadAllText(file));
 	}
+}
+
+/// <summary>A request in flight; an answered one has no coroutine to wait for.</summary>
+public class BackendRequest
+{
+	public Coroutine coroutine;
 }

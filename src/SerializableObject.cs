@@ -1,0 +1,4 @@
+public interface SerializableObject {
+	void WriteState(ES2Writer writer);
+	void ReadState(StateReader reader);
+}
