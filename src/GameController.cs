@@ -23,6 +23,8 @@ public class GameController : MonoBehaviour, BackendObserver {
 		gameObject.AddComponent<Backend>();
 		gameObject.AddComponent<BackendManager>().AddObserver(this);
 		parameters = gameObject.AddComponent<Params>();
+		new GameObject("Main Camera", typeof(Camera));
+		new GameObject("UI", typeof(Canvas), typeof(UIController));
 		unbiasedTime = gameObject.AddComponent<TimeSync>();
 		hoursFromLastPlay = 0;
 		if (GameSerializer.HasLocalSaveData()) {

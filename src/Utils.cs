@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -87,5 +88,32 @@ public static class Utils
 	public static bool IsEmpty(string text)
 	{
 		return string.IsNullOrEmpty(text);
+	}
+
+	public static T GetOrAddComponent<T>(GameObject obj) where T : Component
+	{
+		T component = obj.GetComponent<T>();
+		return component != null ? component : obj.AddComponent<T>();
+	}
+
+	/// <summary>
+	/// Moves the transform so that its rect lies inside the given rect.
+	/// </summary>
+	public static void FitInRect(RectTransform transform, Rect rect)
+	{
+		Vector3 position = transform.position;
+		position.x = Mathf.Clamp(position.x, rect.xMin - transform.rect.xMin, rect.xMax - transform.rect.xMax);
+		position.y = Mathf.Clamp(position.y, rect.yMin - transform.rect.yMin, rect.yMax - transform.rect.yMax);
+		transform.position = position;
+	}
+
+	public static List<T> ToList<T>(this IEnumerable items)
+	{
+		List<T> list = new List<T>();
+		foreach (object item in items)
+		{
+			list.Add((T) item);
+		}
+		return list;
 	}
 }
