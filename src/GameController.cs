@@ -12,6 +12,14 @@ public class GameController : MonoBehaviour, BackendObserver {
 	public static bool initialized;
 	public static TimeSync unbiasedTime;
 	public static int hoursFromLastPlay;
+	public static int farmLevel;
+	public static string farmName;
+	public static int avatarIndex;
+	public static bool demoMode = false;
+	public static FarmLevelController farmLevelController;
+	public static LikesController likesController;
+
+	private PlayerManager _playerManager;
 
 	public static int GetVersionNumber() {
 		return VERSION_NUMBER;
@@ -25,6 +33,13 @@ public class GameController : MonoBehaviour, BackendObserver {
 		parameters = gameObject.AddComponent<Params>();
 		new GameObject("Main Camera", typeof(Camera));
 		new GameObject("UI", typeof(Canvas), typeof(UIController));
+		farmLevel = 1;
+		farmName = null;
+		avatarIndex = 0;
+		farmLevelController = new FarmLevelController();
+		likesController = new LikesController();
+		_playerManager = gameObject.AddComponent<PlayerManager>();
+		BackendManager.instance.AddObserver(_playerManager);
 		unbiasedTime = gameObject.AddComponent<TimeSync>();
 		hoursFromLastPlay = 0;
 		if (GameSerializer.HasLocalSaveData()) {
@@ -49,6 +64,8 @@ public class GameController : MonoBehaviour, BackendObserver {
 
 	private void OnParamsReady() {
 		initialized = true;
+		_playerManager.OnGameReadyToPlay();
+		_playerManager.Initialize(null);
 	}
 
 	public void OnBackendAvailable() {

@@ -23,4 +23,21 @@ public class UIController : MonoBehaviour
 		point.z = 0;
 		return point;
 	}
+
+	public static Sprite GetSprite(string name)
+	{
+		return Resources.Load<Sprite>(name);
+	}
+
+	public void ShowReportDialog(System.Action<int> onReason)
+	{
+		ReportDialog dialog = ObjectPool.GetObject<ReportDialog>("Prefabs/UI/ReportDialog");
+		dialog.transform.SetParent(canvas.transform, false);
+		dialog.onReason = onReason;
+	}
+
+	public void ShowOfflineAlert()
+	{
+		ToastMessage.Show(Utils.GetLocalized("UI.OfflineAlert"));
+	}
 }

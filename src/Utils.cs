@@ -7,6 +7,8 @@ using UnityEngine;
 
 public static class Utils
 {
+	public const bool DEBUG_MODE = true;
+	public const bool BACKEND_LOGS = true;
 	public static readonly DateTime EPOCH = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
 	/// <summary>
@@ -115,5 +117,13 @@ public static class Utils
 			list.Add((T) item);
 		}
 		return list;
+	}
+
+	/// <summary>
+	/// The app's signing signatures; only an Android build has them.
+	/// </summary>
+	public static string[] GetAndroidSignatures()
+	{
+		return new string[0];
 	}
 }

@@ -1,13 +1,17 @@
 // Stand-in for the game's server and the client that reaches it. It answers at once, and never while
 // Application.internetReachability is NotReachable (the callback just never comes, as with a lost
-// request). The server's params file is the file named by the environment variable BACKEND_PARAMS_FILE.
+// request). Players are kept in memory by id. The server's params file is the file named by the environment variable BACKEND_PARAMS_FILE.
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 
 public class Backend : MonoBehaviour
 {
 	public static Backend instance;
+	private static readonly Dictionary<string, Player> _players = new Dictionary<string, Player>();
+	private readonly HashSet<string> _subscriptions = new HashSet<string>();
 
 	private void Awake()
 	{
@@ -50,6 +54,51 @@ public class Backend : MonoBehaviour
 		if (!reachable) return;
 		string file = paramsFile;
 		callback(file == null ? null : File.ReadAllText(file));
+	}
+
+	private static Player Copy(Player player)
+	{
+		return (Player) typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(player, null);
+	}
+
+	/// <summary>Answers the stored copy of the player, storing the sent one when the id is new.</summary>
+	public void StartSession(Player player, Action<Player> callback)
+	{
+		if (!reachable) return;
+		if (!_players.ContainsKey(player.id)) _players[player.id] = Copy(player);
+		callback(Copy(_players[player.id]));
+	}
+
+	public void UpdatePlayer(Player player, Action<Player> callback)
+	{
+		if (!reachable) return;
+		_players[player.id] = Copy(player);
+		callback(Copy(player));
+	}
+
+	/// <summary>Subscribes to the player's channel, then calls back.</summary>
+	public void Subscribe(string id, Action callback)
+	{
+		if (!reachable) return;
+		_subscriptions.Add(id);
+		callback();
+	}
+
+	public bool IsSubscribedTo(string id)
+	{
+		return _subscriptions.Contains(id);
+	}
+
+	public void Unsubscribe(string id)
+	{
+		_subscriptions.Remove(id);
+	}
+
+	public void ReportPlayer(Player player, int reason, Action<bool> callback)
+	{
+		if (!reachable) return;
+		Debug.LogFormat("Server: player {0} reported for reason {1}", player.id, reason);
+		callback(true);
 	}
 }
 

@@ -1,0 +1,4 @@
+public class FarmLevelController
+{
+	public int totalExperience;
+}

@@ -1,0 +1,4 @@
+public class LikesController
+{
+	public int totalLikeCount;
+}
