@@ -18,6 +18,7 @@ public class GameController : MonoBehaviour, BackendObserver {
 	public static bool demoMode = false;
 	public static FarmLevelController farmLevelController;
 	public static LikesController likesController;
+	public static DailyQuests dailyQuests;
 
 	private PlayerManager _playerManager;
 
@@ -40,6 +41,8 @@ public class GameController : MonoBehaviour, BackendObserver {
 		likesController = new LikesController();
 		_playerManager = gameObject.AddComponent<PlayerManager>();
 		BackendManager.instance.AddObserver(_playerManager);
+		dailyQuests = new DailyQuests();
+		gameObject.AddComponent<MyGameAnalytics>();
 		unbiasedTime = gameObject.AddComponent<TimeSync>();
 		hoursFromLastPlay = 0;
 		if (GameSerializer.HasLocalSaveData()) {

@@ -77,7 +77,7 @@ public class MyGameAnalytics : LazyMonoBehaviour
 		
 		Events.Register( e =>
 		{
-			var product = e.GetObject<Product>();
+			var product = e.GetObject<UnityEngine.Purchasing.Product>();
 			var id = product.definition.id;
 			string itemType;
 			// These bundle packs contain several item kinds and are reported as "Multiple". Every
@@ -239,7 +239,7 @@ public class MyGameAnalytics : LazyMonoBehaviour
 			GameEvent.Type.POO_COLLECTED, GameEvent.Type.PERSONAL_GOAL_REACHED, GameEvent.Type.OBSTACLE_REMOVED, 
 			GameEvent.Type.LOVE_COLLECTED, GameEvent.Type.LOVE_COMPLETED, GameEvent.Type.PET_PLAY, GameEvent.Type.WEARABLE_PUT_ON,
             GameEvent.Type.PRODUCT_COLLECTED, GameEvent.Type.COLLECTIBLE_ITEM_UNLOCKED, GameEvent.Type.SPIN_FORTUNE_WHEEL,
-            GameEvent.Type.WATCH_MOVIE, GameEvent.Type.PET_SELECTION_RUSHED, GameEvent.Type.MEDAL_GIVEN, GameEvent.Type.PLAYER_LIKE_CLAIMED,
+            GameEvent.Type.WATCH_MOVIE, GameEvent.Type.AD_WATCHED, GameEvent.Type.PET_SELECTION_RUSHED, GameEvent.Type.MEDAL_GIVEN, GameEvent.Type.PLAYER_LIKE_CLAIMED,
             GameEvent.Type.ACHIEVEMENT_REWARDED, GameEvent.Type.BUILDING_CONSTRUCTION_STARTED);
 	}
 

@@ -1,0 +1,5 @@
+public class Achievement
+{
+	public string id;
+	public Reward reward;
+}

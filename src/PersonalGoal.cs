@@ -1,0 +1,4 @@
+public class PersonalGoal
+{
+	public System.Type chestType;
+}

@@ -1,0 +1,4 @@
+public class QuestTask
+{
+	public GameEvent.Type action;
+}
