@@ -179,7 +179,7 @@ public class Animal : MapObject
         Invoke(CalmDown, 5);
     }
     
-    protected virtual void StartPanic(Sound<Animal> sound)
+    protected virtual void StartPanic(Sound sound)
     {
         _inPanic = true;
     }
@@ -218,7 +218,7 @@ public class Animal : MapObject
     {
     }
 
-    public virtual void OnHearSound(Sound<Animal> sound)
+    public virtual void OnHearSound(Sound sound)
     {
         if (sound is BoomSound || sound is FallingTreeSound)
         {

@@ -32,7 +32,7 @@ public class GameController : MonoBehaviour, BackendObserver {
 		gameObject.AddComponent<Backend>();
 		gameObject.AddComponent<BackendManager>().AddObserver(this);
 		parameters = gameObject.AddComponent<Params>();
-		new GameObject("Main Camera", typeof(Camera));
+		new GameObject("Main Camera", typeof(Camera), typeof(CameraController));
 		new GameObject("UI", typeof(Canvas), typeof(UIController));
 		farmLevel = 1;
 		farmName = null;
@@ -43,6 +43,7 @@ public class GameController : MonoBehaviour, BackendObserver {
 		BackendManager.instance.AddObserver(_playerManager);
 		dailyQuests = new DailyQuests();
 		gameObject.AddComponent<MyGameAnalytics>();
+		gameObject.AddComponent<SoundManager>();
 		unbiasedTime = gameObject.AddComponent<TimeSync>();
 		hoursFromLastPlay = 0;
 		if (GameSerializer.HasLocalSaveData()) {

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 
 public static class Utils
@@ -125,5 +126,15 @@ public static class Utils
 	public static string[] GetAndroidSignatures()
 	{
 		return new string[0];
+	}
+
+	public static bool HasParameter(Animator animator, string name)
+	{
+		return animator.parameters.Any(p => p.name == name);
+	}
+
+	public static bool MatchesLayerMask(this GameObject obj, LayerMask mask)
+	{
+		return (mask.value & (1 << obj.layer)) != 0;
 	}
 }

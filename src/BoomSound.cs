@@ -1,0 +1,7 @@
+public class BoomSound : Sound
+{
+    public override float GetRange()
+    {
+        return 20;
+    }
+}

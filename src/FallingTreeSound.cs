@@ -1,0 +1,7 @@
+public class FallingTreeSound : Sound
+{
+    public override float GetRange()
+    {
+        return 10;
+    }
+}
