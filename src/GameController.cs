@@ -29,26 +29,30 @@ public class GameController : MonoBehaviour, BackendObserver {
 	private void Awake() {
 		initialized = false;
 		productBank = new ProductBank();
-		gameObject.AddComponent<Backend>();
-		gameObject.AddComponent<BackendManager>().AddObserver(this);
-		parameters = gameObject.AddComponent<Params>();
-		new GameObject("Main Camera", typeof(Camera), typeof(CameraController));
-		new GameObject("UI", typeof(Canvas), typeof(UIController));
 		farmLevel = 1;
 		farmName = null;
 		avatarIndex = 0;
 		farmLevelController = new FarmLevelController();
 		likesController = new LikesController();
-		_playerManager = gameObject.AddComponent<PlayerManager>();
-		BackendManager.instance.AddObserver(_playerManager);
 		dailyQuests = new DailyQuests();
-		gameObject.AddComponent<MyGameAnalytics>();
-		gameObject.AddComponent<SoundManager>();
+
+		gameObject.AddComponent<Backend>();
+		BackendManager backendManager = gameObject.AddComponent<BackendManager>();
+		backendManager.AddObserver(this);
+		parameters = gameObject.AddComponent<Params>();
 		unbiasedTime = gameObject.AddComponent<TimeSync>();
 		hoursFromLastPlay = 0;
 		if (GameSerializer.HasLocalSaveData()) {
 			GameSerializer.Load();
 		}
+
+		new GameObject("Main Camera", typeof(Camera), typeof(CameraController));
+		new GameObject("UI", typeof(Canvas), typeof(UIController));
+		gameObject.AddComponent<SoundManager>();
+
+		_playerManager = gameObject.AddComponent<PlayerManager>();
+		backendManager.AddObserver(_playerManager);
+		gameObject.AddComponent<MyGameAnalytics>();
 	}
 
 	private void Start() {
