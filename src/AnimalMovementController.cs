@@ -31,8 +31,7 @@ public class AnimalMovementController : Handler
 
     private void MoveTo(Vector3 target, float speed, bool run)
     {
-        StopMoving();
-        CancelInvoke(StartMoving);
+        OnReset();
         _running = run;
         _walk = StartCoroutine(Walk(target, speed));
     }

@@ -16,7 +16,7 @@ namespace UnityEngine
 
 		private static IEnumerable<Component> Running()
 		{
-			return GameObject.All().SelectMany(g => g._components.ToList()).Where(c => c.on).ToList();
+			return GameObject.All().SelectMany(g => g._components).Where(c => c.on).ToList();
 		}
 
 		/// <summary>One frame: Start where due, Update, then the coroutines.</summary>
