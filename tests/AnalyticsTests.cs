@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using StoreProduct = UnityEngine.Purchasing.Product;
@@ -9,16 +10,10 @@ public class AnalyticsTests : GameTest
 	private class Shovel : FarmTool { }
 	private class GoldenEgg : CollectibleProduct { }
 
-	private readonly List<string> _log = new List<string>();
-
-	public AnalyticsTests()
+	/// <summary>The GameAnalytics calls logged so far, without the class name.</summary>
+	private List<string> analytics
 	{
-		Application.logMessageReceived += OnLog;
-	}
-
-	private void OnLog(string condition, string stackTrace, LogType type)
-	{
-		if (condition.StartsWith("GameAnalytics.")) _log.Add(condition.Substring("GameAnalytics.".Length));
+		get { return _log.Where(l => l.StartsWith("GameAnalytics.")).Select(l => l.Substring("GameAnalytics.".Length)).ToList(); }
 	}
 
 	[Fact]
@@ -38,13 +33,13 @@ public class AnalyticsTests : GameTest
 			"NewResourceEvent(Source, FarmTool, 2, Achievement, ach-1)",
 			"NewDesignEvent(WATCH_MOVIE:Cheese)", "NewProgressionEvent(Complete, WATCH_MOVIE)",
 			"NewDesignEvent(WATCH_MOVIE:Cookie)", "NewProgressionEvent(Complete, WATCH_MOVIE)",
-			"NewResourceEvent(Sink, Cheese, 3, Building, Building)" }, _log);
+			"NewResourceEvent(Sink, Cheese, 3, Building, Building)" }, analytics);
 
 		Engine.Quit();
 		_log.Clear();
 		Events.Trigger(GameEvent.Type.AD_WATCHED, typeof(Cookie));
 		Events.Trigger(GameEvent.Type.FARM_LEVEL, null);
-		Assert.Empty(_log);
+		Assert.Empty(analytics);
 	}
 
 	[Fact]
@@ -66,7 +61,7 @@ public class AnalyticsTests : GameTest
 		Assert.Equal(new[] {
 			"NewBusinessEvent(EUR, 499, Multiple, fishing_pack, cartType)", "NewDesignEvent(IAP:fishing_pack)",
 			"NewBusinessEvent(EUR, 199, Gems, gems_100, cartType)", "NewDesignEvent(IAP:gems_100)",
-			"NewBusinessEventGooglePlay(USD, 499, Gems, gems_500, cartType, order-1, sig-1)", "NewDesignEvent(IAP:gems_500)" }, _log);
+			"NewBusinessEventGooglePlay(USD, 499, Gems, gems_500, cartType, order-1, sig-1)", "NewDesignEvent(IAP:gems_500)" }, analytics);
 	}
 
 	[Fact]
@@ -74,27 +69,21 @@ public class AnalyticsTests : GameTest
 	{
 		StartGame();
 		Events.Trigger(GameEvent.Type.PRODUCT_COLLECTED, new ProductCount(new Cheese(), 1));
-		Assert.Empty(_log);
+		Assert.Empty(analytics);
 		Events.Trigger(GameEvent.Type.PRODUCT_COLLECTED, new ProductCount(new GoldenEgg(), 1));
-		Assert.Equal(new[] { "NewDesignEvent(COLLECTIBLE_COLLECTED:AnalyticsTests+GoldenEgg)" }, _log);
+		Assert.Equal(new[] { "NewDesignEvent(COLLECTIBLE_COLLECTED:AnalyticsTests+GoldenEgg)" }, analytics);
 
 		_log.Clear();
 		var tutorial = new Quest { isTutorial = true, tasks = { new QuestTask { action = GameEvent.Type.FARM_RENAMED } } };
 		Events.Trigger(GameEvent.Type.QUEST_FINISHED, tutorial);
-		Assert.Contains("NewProgressionEvent(Complete, TUTORIAL_COMPLETED)", _log);
-		Assert.DoesNotContain(_log, l => l.Contains("PRIORITIZED_QUEST"));
+		Assert.Contains("NewProgressionEvent(Complete, TUTORIAL_COMPLETED)", analytics);
+		Assert.DoesNotContain(analytics, l => l.Contains("PRIORITIZED_QUEST"));
 
 		_log.Clear();
 		var prioritized = new Quest { isPrioritized = true, groupId = 3, tasks = { new QuestTask { action = GameEvent.Type.FARM_RENAMED } } };
 		Events.Trigger(GameEvent.Type.QUEST_FINISHED, prioritized);
 		Assert.Equal(new[] {
 			"NewDesignEvent(QUEST_FINISHED:FARM_RENAMED)", "NewDesignEvent(PRIORITIZED_QUEST:3_T_Build_windmill)",
-			"NewProgressionEvent(Complete, QUEST_FINISHED)" }, _log);
-	}
-
-	public override void Dispose()
-	{
-		base.Dispose();
-		Application.logMessageReceived -= OnLog;
+			"NewProgressionEvent(Complete, QUEST_FINISHED)" }, analytics);
 	}
 }

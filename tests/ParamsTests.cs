@@ -6,16 +6,12 @@ using Xunit;
 
 public class ParamsTests : GameTest
 {
-	private readonly List<string> _log = new List<string>();
 	private readonly List<GameEvent.Type> _events = new List<GameEvent.Type>();
 
 	public ParamsTests()
 	{
-		Application.logMessageReceived += OnLog;
 		Events.Register(e => _events.Add(e.type), GameEvent.Type.PARAMS_UPDATED, GameEvent.Type.INCOMPATIBLE_VERSION_ERROR);
 	}
-
-	private void OnLog(string condition, string stackTrace, LogType type) { _log.Add(condition); }
 
 	private static void ServeParams(int paramsVersion, int gameVersion)
 	{
@@ -89,7 +85,6 @@ public class ParamsTests : GameTest
 	public override void Dispose()
 	{
 		base.Dispose();
-		Application.logMessageReceived -= OnLog;
 		Events.UnregisterAll(GameEvent.Type.PARAMS_UPDATED, GameEvent.Type.INCOMPATIBLE_VERSION_ERROR);
 		Environment.SetEnvironmentVariable("BACKEND_PARAMS_FILE", null);
 	}

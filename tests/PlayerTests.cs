@@ -6,16 +6,13 @@ using Xunit;
 
 public class PlayerTests : GameTest
 {
-	private readonly List<string> _log = new List<string>();
 	private int _updates;
 
 	public PlayerTests()
 	{
-		Application.logMessageReceived += OnLog;
 		PlayerManager.onPlayerUpdated += OnPlayerUpdated;
 	}
 
-	private void OnLog(string condition, string stackTrace, LogType type) { _log.Add(condition); }
 	private void OnPlayerUpdated(Player player) { _updates++; }
 
 	private static PlayerManager StartPlayer()
@@ -151,7 +148,6 @@ public class PlayerTests : GameTest
 	{
 		base.Dispose();
 		Environment.SetEnvironmentVariable("FACEBOOK_USER_ID", null);
-		Application.logMessageReceived -= OnLog;
 		PlayerManager.onPlayerUpdated -= OnPlayerUpdated;
 	}
 }

@@ -7,15 +7,6 @@ using Xunit;
 
 public class TimeSyncTests : GameTest
 {
-	private readonly List<string> _log = new List<string>();
-
-	public TimeSyncTests()
-	{
-		Application.logMessageReceived += OnLog;
-	}
-
-	private void OnLog(string condition, string stackTrace, LogType type) { _log.Add(condition); }
-
 	[Fact]
 	public void ServerClockSetsTheOffsetAndTheSaveKeepsTheTotals()
 	{
@@ -71,6 +62,5 @@ public class TimeSyncTests : GameTest
 	{
 		base.Dispose();
 		TimeSync.DEBUG_OFFSET = 0;
-		Application.logMessageReceived -= OnLog;
 	}
 }
