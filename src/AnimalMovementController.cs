@@ -55,6 +55,7 @@ public class AnimalMovementController : Handler
 
     public void StopMoving()
     {
+        CancelInvoke(StartMoving);
         if (_walk != null)
         {
             StopCoroutine(_walk);
@@ -67,7 +68,6 @@ public class AnimalMovementController : Handler
     public void OnReset()
     {
         StopMoving();
-        CancelInvoke(StartMoving);
     }
 
     public bool running

@@ -123,6 +123,7 @@ public class AnimalTests : GameTest
 		StartGame();
 		Animal animal = NewAnimal(Vector3.zero);
 		Assert.True(StartsMovingWithin(animal, 5.1f));
+		while (Moving(animal)) Engine.Update();
 		animal.gameObject.SendMessage("OnTriggerEnter", NewVehicle(animal.transform.position, false));
 		Engine.Run(0.2f);
 		Assert.False(animal.animator.GetBool("Flatten"));
@@ -134,7 +135,10 @@ public class AnimalTests : GameTest
 		Engine.Run(0.1f);
 		Assert.True(animal.animator.GetBool("Flatten"));
 		Assert.Equal("Sounds/animalFlatten", Playing(animal));
+		Vector3 flat = animal.transform.position;
+		Engine.Run(8);
 		Assert.False(Moving(animal));
+		Assert.Equal(flat, animal.transform.position);
 
 		animal.gameObject.SendMessage("OnTriggerExit", tractor);
 		Engine.Run(1.9f);

@@ -43,11 +43,16 @@ public class PlayerTests : GameTest
 		bool called = false;
 		players.Initialize(() => called = true);
 		Assert.True(called);
+		players.ChangeAvatar();
+		GameController.farmLevel = 7;
 
 		Engine.Quit();
 		_log.Clear();
 		Assert.Equal(id, StartPlayer().player.id);
 		Assert.DoesNotContain(_log, l => l.StartsWith("Generated Unique ID"));
+		Player restored = ServerCopy(id);
+		Assert.Equal(7, restored.level);
+		Assert.Equal(1, restored.avatarIndex);
 	}
 
 	[Fact]

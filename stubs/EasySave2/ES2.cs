@@ -1,5 +1,5 @@
 // Stand-in for Easy Save 2's writer and reader: values in order over BinaryWriter/BinaryReader
-// (string, int, long, bool).
+// (string, int, long, bool). A null string is written as an empty one, and so reads back as "".
 using System;
 using System.IO;
 
@@ -17,6 +17,7 @@ public class ES2Writer : IDisposable
 		switch (value)
 		{
 			case string s: _writer.Write(s); break;
+			case null when typeof(T) == typeof(string): _writer.Write(string.Empty); break;
 			case int i: _writer.Write(i); break;
 			case long l: _writer.Write(l); break;
 			case bool b: _writer.Write(b); break;
