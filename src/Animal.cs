@@ -174,8 +174,8 @@ public class Animal : MapObject
     {
         if (!_inPanic)
             StartPanic(null);
-        // Each call schedules another calm-down. Repeated panics do not extend the earliest one,
-        // so the animal calms 5 seconds after the first call.
+        // Each call restarts the calm-down, so the animal calms 5 seconds after the last call.
+        CancelInvoke(CalmDown);
         Invoke(CalmDown, 5);
     }
     

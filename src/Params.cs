@@ -127,7 +127,8 @@ public class Params : MonoBehaviour
 
 	public Dictionary<string, object> GetRow(string sheet, string row)
 	{
-		return (Dictionary<string, object>) GetSheet(sheet)[row];
+		GetSheet(sheet).TryGetValue(row, out object rowDictionary);
+		return (Dictionary<string, object>) rowDictionary;
 	}
 
 	public Dictionary<string, object> GetRow(string sheet, string column, object columnValue)
@@ -352,14 +353,26 @@ public class Params : MonoBehaviour
 		yield return null;
 		byte[] bytes = Encoding.Default.GetBytes(data);
 		bytes = _obfuscator.Obfuscate(bytes, StateObfuscator.ObfuscatorType.XOR);
-		File.WriteAllBytes(path, bytes);
+		bool written = false;
+		try
+		{
+			File.WriteAllBytes(path, bytes);
+			written = true;
+		}
+		catch (Exception exception)
+		{
+			Debug.LogException(exception);
+		}
 		// PlayerPrefs and the events raised from OnRemoteInitComplete need the Unity main thread.
 		// The timestamp is stored only after the file is written, so a failed write never marks
-		// that version as cached.
+		// that version as cached, and initialisation still completes.
 		yield return Ninja.JumpToUnity;
-		PlayerPrefs.SetString("paramsTimestamp", version);
-		PlayerPrefs.Save();
-		Debug.Log("New params cached locally");
+		if (written)
+		{
+			PlayerPrefs.SetString("paramsTimestamp", version);
+			PlayerPrefs.Save();
+			Debug.Log("New params cached locally");
+		}
 		OnRemoteInitComplete();
 	}
 

@@ -357,7 +357,7 @@ public class PlayerManager : Handler, BackendObserver
 
 	public void UpdateGlobalScore(int totalExperience)
 	{
-		UpdatePlayerScore(GetGlobalLeaderboard(), totalExperience);
+		UpdatePlayerScore(GetGlobalLeaderboard(), ConvertExperienceToGlobalScore(totalExperience));
 	}
 
 	public void UpdatePlayerScore(string leaderboard, long score)
@@ -497,7 +497,7 @@ public class PlayerManager : Handler, BackendObserver
 			// backup scores
 			if (player.score > 0)
 			{
-				UpdateLeaderboard(GetGlobalLeaderboard(), player.score);
+				UpdateLeaderboard(GetGlobalLeaderboard(), ConvertExperienceToGlobalScore((int) player.score));
 			}
 			if (player.medalScore > 0)
 			{

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 public abstract class Sound
@@ -37,12 +38,13 @@ public abstract class Sound
 
         int maxHearCount = GetMaxHearCount();
         int count = colliders.Length;
+        var heard = new HashSet<Animal>();
         for (int i = 0; i < count; ++i)
         {
-            // An animal with several colliders on the layer is found once per collider, so it can
-            // hear the same sound more than once and be counted each time.
+            // An animal with several colliders on the layer is found once per collider, but hears
+            // the sound and is counted only once.
             var animal = colliders[i].GetComponentInParent<Animal>();
-            if (animal != null)
+            if (animal != null && heard.Add(animal))
             {
                 animal.OnHearSound(this);
                 _hearCount++;

@@ -244,11 +244,14 @@ public class TimeSync : MonoBehaviour, SerializableObject
 
             for (var i = 0; i < NTP_TRY_COUNT; i++)
             {
-                var socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+                using var socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
 
                 socket.ReceiveTimeout = 5000;
                 socket.SendTimeout = 5000;
                 socket.Connect(ipEndPoint);
+                // A retry sends a fresh client request, not the reply that overwrote the buffer.
+                Array.Clear(ntpData, 0, ntpData.Length);
+                ntpData[0] = 0x1B;
                 socket.Send(ntpData);
                 var length = socket.Receive(ntpData);
                 socket.Close();
@@ -354,9 +357,11 @@ public class TimeSync : MonoBehaviour, SerializableObject
     public void WriteState(ES2Writer writer)
     {
         // Read order in ReadState must match this write order field by field.
-        writer.Write(_previousLocalTimeOffset);
+        // The current offsets are saved as the previous ones, since the totals already include
+        // them.
+        writer.Write(_localTimeOffset);
         writer.Write(_cumulatedLocalTime);
-        writer.Write(_previousNtpTimeOffset);
+        writer.Write(_ntpTimeOffset ?? _previousNtpTimeOffset);
         writer.Write(_cumulatedNetworkTime);
     }
 

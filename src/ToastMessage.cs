@@ -23,7 +23,10 @@ public class ToastMessage : Handler {
     }
 
     public static void ShowBonus(string text, Vector3 position, Action<ToastMessage> callback) {
-        ToastMessage.Create(Prefabs.UI_BONUS_TOAST, text, null, callback);
+        ToastMessage.Create(Prefabs.UI_BONUS_TOAST, text, null, delegate (ToastMessage t) {
+            t.Show(position);
+            callback(t);
+        });
     }
 
     // make a new toast instance and initialize its variables

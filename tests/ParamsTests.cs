@@ -80,6 +80,18 @@ public class ParamsTests : GameTest
 		Assert.Equal(24L, GameController.parameters.GetRow("General", Params.VALUE, 24L)[Params.VALUE]);
 		Assert.True(GameController.parameters.HasParam("General", "PARAMS_VERSION", Params.VALUE));
 		Assert.False(GameController.parameters.HasParam("General", "PARAMS_VERSION", "missing"));
+		Assert.False(GameController.parameters.HasParam("General", "MISSING", Params.VALUE));
+	}
+
+	[Fact]
+	public void AFailedCacheWriteStillStartsTheGame()
+	{
+		ServeParams(2, 1);
+		Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "params.json"));
+		StartGame();
+		Assert.True(GameController.initialized);
+		Assert.Equal("0", PlayerPrefs.GetString("paramsTimestamp"));
+		Assert.Equal(24, penalty);
 	}
 
 	public override void Dispose()

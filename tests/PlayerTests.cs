@@ -45,11 +45,14 @@ public class PlayerTests : GameTest
 		Assert.True(called);
 		players.ChangeAvatar();
 		GameController.farmLevel = 7;
+		GameController.farmLevelController.totalExperience = 250;
+		players.UpdatePlayer();
 
 		Engine.Quit();
 		_log.Clear();
 		Assert.Equal(id, StartPlayer().player.id);
 		Assert.DoesNotContain(_log, l => l.StartsWith("Generated Unique ID"));
+		Assert.Contains("global score update to: 250007", _log);
 		Player restored = ServerCopy(id);
 		Assert.Equal(7, restored.level);
 		Assert.Equal(1, restored.avatarIndex);
@@ -121,7 +124,7 @@ public class PlayerTests : GameTest
 		Assert.Equal(12, players.GetLevelFromGlobalScore(250012));
 		Assert.Equal(250, players.GetTotalExperienceFromGlobalScore(250012));
 		players.UpdateGlobalScore(250);
-		Assert.Contains("global score update to: 250", _log);
+		Assert.Contains("global score update to: 250001", _log);
 
 		_log.Clear();
 		players.player.banned = true;

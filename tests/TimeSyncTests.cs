@@ -29,6 +29,14 @@ public class TimeSyncTests : GameTest
 		Assert.Equal(3, GameController.hoursFromLastPlay);
 		Assert.Equal(100, GameController.unbiasedTime.cumulatedLocalTime);
 		Assert.Contains("Cumulated local: 0:01:40", GameController.unbiasedTime.ToString());
+
+		Engine.Quit();
+		Application.internetReachability = NetworkReachability.NotReachable;
+		PlayerPrefs.SetInt("timeOffset", 50);
+		StartGame();
+		Engine.Quit();
+		StartGame();
+		Assert.Equal(150, GameController.unbiasedTime.cumulatedLocalTime);
 	}
 
 	[Fact]

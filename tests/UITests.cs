@@ -32,7 +32,8 @@ public class UITests : GameTest
 		Assert.Equal(new Vector3(1080 - 50, 960, 0), ShownToast().transform.position);
 
 		ToastMessage bonus = null;
-		ToastMessage.ShowBonus("Bonus", Vector3.zero, t => bonus = t);
+		ToastMessage.ShowBonus("Bonus", new Vector3(300, 400, 0), t => bonus = t);
+		Assert.Equal(new Vector3(300, 400, 0), bonus.transform.position);
 		Assert.Equal("Bonus", bonus.GetComponentInChildren<TextMeshProUGUI>().text);
 		Assert.Equal(8, bonus.fontSize);
 	}
