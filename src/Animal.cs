@@ -84,11 +84,10 @@ public class Animal : MapObject
     private float GenerateSoundDelay()
     {
         var interval = GetSoundInterval();
-        var minTime = interval.value1;
-        var maxTime = interval.value2;
-        // With the base interval (20, 10) this picks a delay between 10 and 30 seconds. The first
-        // value is the centre and the second is the spread, despite their local names.
-        return Random.Range(minTime - maxTime, minTime + maxTime);
+        var centre = interval.value1;
+        var spread = interval.value2;
+        // With the base interval (20, 10) this picks a delay between 10 and 30 seconds.
+        return Random.Range(centre - spread, centre + spread);
     }
 
     protected virtual Pair<float, float> GetSoundInterval()
@@ -302,13 +301,13 @@ public class Animal : MapObject
         var boundSize = bounds.size;
         // The bounds' depth is used to shift the focus point to the camera's left, by a fifth of
         // the depth.
-        var listSize = boundSize.z;
+        var depth = boundSize.z;
         // The bounds become a cube of 90% of the largest side, so the framing does not depend on
         // which way the animal faces.
-        var listSizeToCheck = Mathf.Max(boundSize.x, boundSize.y, boundSize.z) * 0.9f;
-        bounds.size = Vector3.one * listSizeToCheck;
+        var focusSize = Mathf.Max(boundSize.x, boundSize.y, boundSize.z) * 0.9f;
+        bounds.size = Vector3.one * focusSize;
         var cameraController = CameraController.instance;
-        var position = transform.position + cameraController.transform.TransformDirection(Vector3.left * listSize / 5);
+        var position = transform.position + cameraController.transform.TransformDirection(Vector3.left * depth / 5);
         _cameraData = cameraController.FocusOnTarget(bounds, position, screenRect, 1f);
     }
 

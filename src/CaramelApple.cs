@@ -1,5 +1,5 @@
 /// <summary>
-/// Candy machine product, sharing that building with Chocolate below.
+/// Candy machine product, sharing that building with Chocolate.
 /// </summary>
 public class CaramelApple : BarnProduct, Producable
 {

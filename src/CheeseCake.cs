@@ -1,5 +1,5 @@
 /// <summary>
-/// Cake oven product, sharing that building with ChocolateCake below.
+/// Cake oven product, sharing that building with ChocolateCake.
 /// </summary>
 public class CheeseCake : BarnProduct, Producable
 {

@@ -6,12 +6,12 @@ public class ConfirmableProductCount : ProductCount {
 
 	public ConfirmableProductCount(Product p, int count) : base(p, count) { }
 	public override bool Spend() {
-		bool spendCheck = base.Spend();
-		if (spendCheck) {
+		bool spent = base.Spend();
+		if (spent) {
 			// Only a successful spend is held by the bank until Confirm settles it.
 			GameController.productBank.KeepUntilConfirm(this);
 		}
-		return spendCheck;
+		return spent;
 	}
 
 	public void Confirm() {

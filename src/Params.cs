@@ -150,8 +150,7 @@ public class Params : MonoBehaviour
 
 	public T GetParam<T>(string sheet, string row, string column)
 	{
-		Dictionary<string, object> sheetDictionary = GetSheet(sheet);
-		return GetParam<T>(sheetDictionary, row, column);
+		return GetParam<T>(GetSheet(sheet), row, column);
 	}
 
 	private T GetParam<T>(Dictionary<string, object> sheet, string row, string column)
@@ -181,8 +180,7 @@ public class Params : MonoBehaviour
 	private Dictionary<string, object> LoadBundledParameters()
 	{
 		TextAsset paramsAsset = Resources.Load<TextAsset>("Data/params");
-		Dictionary<string, object> paramsDictionary = (Dictionary<string, object>) MiniJSON.Json.Deserialize(paramsAsset.text);
-		return paramsDictionary;
+		return (Dictionary<string, object>) MiniJSON.Json.Deserialize(paramsAsset.text);
 	}
 
 	private Dictionary<string, object> LoadCachedRemoteParameters()
@@ -196,8 +194,8 @@ public class Params : MonoBehaviour
 			try
 			{
 				byte[] bytes = File.ReadAllBytes(file);
-				byte[] obfuss = _obfuscator.Deobfuscate(bytes);
-				string paramsString = Encoding.Default.GetString(obfuss);
+				byte[] plainBytes = _obfuscator.Deobfuscate(bytes);
+				string paramsString = Encoding.Default.GetString(plainBytes);
 				paramsDictionary = (Dictionary<string, object>) MiniJSON.Json.Deserialize(paramsString);
 				Debug.Log("Remote params loaded");
 			}

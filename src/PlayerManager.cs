@@ -378,9 +378,9 @@ public class PlayerManager : Handler, BackendObserver
 		}
 	}
 
-	private long ConvertExperienceToGlobalScore(int totalExperiece)
+	private long ConvertExperienceToGlobalScore(int totalExperience)
 	{
-		return GameController.farmLevel + (totalExperiece * SCORE_SEGMENT_SIZE);
+		return GameController.farmLevel + (totalExperience * SCORE_SEGMENT_SIZE);
 	}
 
 	public long GetLevelFromGlobalScore(long score)

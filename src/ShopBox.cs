@@ -30,8 +30,8 @@ public class ShopBox : SerializableObject {
 
 	public void ReadState(StateReader reader) {
         // True means no item was saved, so no item data follows.
-        bool ex = reader.Read<bool>();
-        if (!ex)
+        bool noItem = reader.Read<bool>();
+        if (!noItem)
         {
             item = new RoadShopItem();
             item.ReadState(reader);

@@ -15,7 +15,7 @@ public class TimeSync : MonoBehaviour, SerializableObject
     private const bool SYNC_WITH_BACKEND = true;
     private const float TOLERANCE = 5;
     private const int BOOT_TIME_OFFSET_THRESHOLD = 300;//5 min
-    private const float NTP_TRY_COUNT = 3; //how many time to try ntp calculation before giving up
+    private const int NTP_TRY_COUNT = 3; //how many time to try ntp calculation before giving up
     public static long DEBUG_OFFSET = 0;
     private long _localTimeOffset;
     private long? _ntpTimeOffset;
@@ -95,14 +95,14 @@ public class TimeSync : MonoBehaviour, SerializableObject
         // the result is null.
         if (distinctEntries.Length == 1)
         {
-            Debug.LogFormat("NTP offset from all servers is the sme: {0}", distinctEntries[0]);
+            Debug.LogFormat("NTP offset from all servers is the same: {0}", distinctEntries[0]);
             return distinctEntries[0];
         }
         if (distinctEntries.Length == 2 && results.Count(v => !v.HasValue) < 2)
         {
             // With exactly two distinct values and at most one null, the value matched by more
             // results wins, e.g. 10, 12, 40 within TOLERANCE 5 gives 10 (two matches) over 40.
-            var maxKey = distinctEntries.MaxT(v => results.Count(result => OffsetComparer(v, result)));
+            var maxKey = distinctEntries.MaxBy(v => results.Count(result => OffsetComparer(v, result)));
             Debug.LogFormat("NTP offset is similar from two servers, choosing {0}", maxKey);
 
             return maxKey;
@@ -179,7 +179,7 @@ public class TimeSync : MonoBehaviour, SerializableObject
         // value adds nothing.
         if (_ntpTimeOffset != null && _ntpTimeOffset > _previousNtpTimeOffset)
         {
-            _cumulatedNetworkTime += _ntpTimeOffset - _previousNtpTimeOffset??0;
+            _cumulatedNetworkTime += _ntpTimeOffset.Value - _previousNtpTimeOffset;
             // Totals are saturated at Int32.MaxValue because the public properties cast them to
             // int.
             if (_cumulatedNetworkTime < 0 || _cumulatedNetworkTime > Int32.MaxValue)
@@ -259,7 +259,7 @@ public class TimeSync : MonoBehaviour, SerializableObject
                 {
                     //Offset to get to the "Transmit Timestamp" field (time at which the reply
                     //departed the server for the client, in 64-bit timestamp format."
-                    var intPart = (UInt64)ntpData[40] << 24 | (UInt64)ntpData[41] << 16 | (UInt64)ntpData[42] << 8 | (UInt64)ntpData[43];
+                    var intPart = (UInt64)ntpData[40] << 24 | (UInt64)ntpData[41] << 16 | (UInt64)ntpData[42] << 8 | ntpData[43];
                     var fractPart = (UInt64)ntpData[44] << 24 | (UInt64)ntpData[45] << 16 | (UInt64)ntpData[46] << 8 | ntpData[47];
 
                     // Converts the 32.32 fixed-point timestamp to milliseconds since 1900:
@@ -293,32 +293,31 @@ public class TimeSync : MonoBehaviour, SerializableObject
 
     private int GetTimeOffset()
     {
-        var bootImestamp = GetBootTimestamp();
+        var bootTimestamp = GetBootTimestamp();
         var uptime = GetSystemUptime();
         // A missing or unparsable value parses as 0 and is replaced by the current value, so a
         // first run adds nothing.
         long.TryParse(PlayerPrefs.GetString("lastBootTime"), out var lastBootTimestamp);
         if (lastBootTimestamp == 0)
         {
-            lastBootTimestamp = bootImestamp;
+            lastBootTimestamp = bootTimestamp;
         }
         long.TryParse(PlayerPrefs.GetString("lastUptime"), out var lastUptime);
         if (lastUptime == 0)
         {
             lastUptime = uptime;
         }
-        var timeOffset = PlayerPrefs.GetInt("timeOffset");
-        var offset = timeOffset;
+        var offset = PlayerPrefs.GetInt("timeOffset");
         // Uptime going backwards means a reboot; the stored offset is kept unchanged because the
         // boot time comparison is meaningless across it.
         if (uptime < lastUptime)
         {
             //rebooted
         }
-        else if (bootImestamp - lastBootTimestamp > BOOT_TIME_OFFSET_THRESHOLD)
+        else if (bootTimestamp - lastBootTimestamp > BOOT_TIME_OFFSET_THRESHOLD)
         {
             //device was powered down
-            offset += (int)(bootImestamp - lastBootTimestamp);
+            offset += (int)(bootTimestamp - lastBootTimestamp);
         }
         return offset;
     }
@@ -351,7 +350,7 @@ public class TimeSync : MonoBehaviour, SerializableObject
         var timestamp = DateTime.UtcNow.AddSeconds(-uptime).ToUnixTimestamp();
         // Divides by 1000, so ToUnixTimestamp is taken to return milliseconds; the stored boot
         // time is in seconds.
-        return (long)(timestamp / 1000);
+        return timestamp / 1000;
     }
 
     public void WriteState(ES2Writer writer)

@@ -62,25 +62,6 @@ public static class Utils
 	}
 
 	/// <summary>
-	/// The item with the largest key; the first of them on a tie.
-	/// </summary>
-	public static T MaxT<T>(this IEnumerable<T> items, Func<T, int> key)
-	{
-		T best = default(T);
-		int bestKey = int.MinValue;
-		foreach (T item in items)
-		{
-			int itemKey = key(item);
-			if (itemKey > bestKey)
-			{
-				best = item;
-				bestKey = itemKey;
-			}
-		}
-		return best;
-	}
-
-	/// <summary>
 	/// Milliseconds since EPOCH.
 	/// </summary>
 	public static long ToUnixTimestamp(this DateTime time)
